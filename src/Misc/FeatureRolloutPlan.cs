@@ -1,0 +1,10 @@
+namespace MelteVia
+{
+    public class FeatureRolloutPlan
+    {
+        public void WriteExcel(string featureRolloutPlanFilePath)
+        {
+
+        }
+    }
+}
