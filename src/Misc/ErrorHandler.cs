@@ -1,3 +1,4 @@
+using MelteVia.Src.Exceptions;
 using MelteVia.Src.Io.SourceCodeFiles;
 using System;
 using System.Collections.Generic;

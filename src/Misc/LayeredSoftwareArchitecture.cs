@@ -1,5 +1,6 @@
 using Microsoft.Office.Interop.Visio;
 using MelteVia.Src.Data;
+using MelteVia.Src.Exceptions;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -25,7 +26,7 @@ namespace MelteVia
                 visioApp = Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00021A20-0000-0000-C000-000000000046"))) as Application;
                 string templateFilePath = string.Format("{0}/LayeredSoftwareArchitectureTemplate.vstx", Directory.GetCurrentDirectory());
                 Document document = null;
-                if (!File.Exists(FilePath))
+                if (!System.IO.File.Exists(FilePath))
                 {
                     document = visioApp.Documents.Open(templateFilePath);
                     document.SaveAs(FullFilePath);

@@ -20,13 +20,13 @@ namespace MelteVia
                 FullFilePath = Path.GetFullPath(FilePath);
             }
 
-            if (File.Exists(filePath) == false)
+            if (System.IO.File.Exists(filePath) == false)
             {
                 NewerThanInputFile = false;
                 return;
             }
 
-            DateTime lastModified = File.GetLastWriteTime(FilePath);
+            DateTime lastModified = System.IO.File.GetLastWriteTime(FilePath);
             NewerThanInputFile = (lastModified > lastWriteTimeInputfile);
         }
     }

@@ -1,4 +1,5 @@
 using MelteVia.Src.Data;
+using MelteVia.Src.Exceptions;
 using MelteVia.Src.Io.SourceCodeFiles;
 using System;
 using System.Collections.Generic;
@@ -24,7 +25,7 @@ namespace MelteVia
             }
             PrintInputParameters(inputfile, rtefolder, layeredArchitecture, force);
 
-            DateTime lastWriteTimeInputfile = File.GetLastWriteTime(inputfile);
+            DateTime lastWriteTimeInputfile = System.IO.File.GetLastWriteTime(inputfile);
             RteCfgDotC rteCfgDotC = new RteCfgDotC($"{rtefolder}/{RteCfgDotCFileName}", lastWriteTimeInputfile);
             RteCfgDotH rteCfgDotH = new RteCfgDotH($"{rtefolder}/{RteCfgDotHFileName}", lastWriteTimeInputfile);
             RteSctDotH rteSctDotH = new RteSctDotH($"{rtefolder}/{RteSctDotHFileName}", lastWriteTimeInputfile);

@@ -1,4 +1,4 @@
-namespace MelteVia
+namespace MelteVia.Src.Exceptions
 {
     public enum ErrorNumber : int
     {

@@ -1,3 +1,4 @@
+using MelteVia.Src.Exceptions;
 using System;
 using System.Collections.Generic;
 

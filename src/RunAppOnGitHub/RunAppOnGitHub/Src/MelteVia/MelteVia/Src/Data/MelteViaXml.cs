@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using MelteVia.Src;
+using MelteVia.Src.Exceptions;
 
 namespace MelteVia.Src.Data
 {
