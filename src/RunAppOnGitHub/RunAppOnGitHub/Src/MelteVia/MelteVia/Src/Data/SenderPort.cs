@@ -51,9 +51,9 @@ namespace MelteVia.Src.Data
             {
                 foreach (ReceiverPort recieverport in GetRoot().ReceiverPorts)
                 {
-                    if (recieverport.Name == Name)
+                    if (recieverport.Name == Name && (recieverport.Priority != Priority || recieverport.Trusted != Trusted))
                     {
-                        return recieverport.Priority != Priority || recieverport.Trusted != Trusted;
+                        return true;
                     }
                 }
                 return false;
