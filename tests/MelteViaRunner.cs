@@ -30,7 +30,7 @@ namespace MelteVia.Tests
 
         public string Read(string relativePath)
         {
-            return System.IO.File.ReadAllText(InFolder(relativePath));
+            return System.IO.File.ReadAllText(InFolder(relativePath)).Replace("\r", "");
         }
 
         public int Run(params string[] args)

@@ -85,7 +85,7 @@ namespace MelteVia.Tests
         [Fact]
         public void CyclicTableFollowsLeastCommonMultipleAndOffsets()
         {
-            var rows = Regex.Matches(RteCfgC, @"/\*\s+(\d+) \*/\s+(.*?)(, )?\r?\n").Cast<Match>().ToList();
+            var rows = Regex.Matches(RteCfgC, @"/\*\s+(\d+) \*/\s+(.*?)(, )?\n").Cast<Match>().ToList();
 
             Assert.Equal(20, rows.Count);
             Assert.Equal("CYCLIC(RTECYC_Alpha_10ms)", rows[0].Groups[2].Value);
@@ -100,16 +100,16 @@ namespace MelteVia.Tests
             string text = RteCfgC;
             Assert.Contains("{ eRteThread_T_HH, eRteThreadFlag_T_HH_Alpha_10ms }, ", text);
             Assert.Contains("{ eRteThread_U_LH, eRteThreadFlag_U_LH_Beta_20ms }", text);
-            Assert.Contains("RTE_Runnable_T_HH_func[eRteThreadFlag_T_HH_Count] =\n{\n  Alpha_10ms, \n  Alpha_Event\n};", text.Replace("\r", ""));
-            Assert.Contains("RTE_Runnable_U_LH_func[eRteThreadFlag_U_LH_Count] =\n{\n  Beta_20ms, \n  Beta_Event\n};", text.Replace("\r", ""));
-            Assert.Contains("RTE_Runnable_U_LL_func[eRteThreadFlag_U_LL_Count] =\n{\n  Beta_One\n};", text.Replace("\r", ""));
+            Assert.Contains("RTE_Runnable_T_HH_func[eRteThreadFlag_T_HH_Count] =\n{\n  Alpha_10ms, \n  Alpha_Event\n};", text);
+            Assert.Contains("RTE_Runnable_U_LH_func[eRteThreadFlag_U_LH_Count] =\n{\n  Beta_20ms, \n  Beta_Event\n};", text);
+            Assert.Contains("RTE_Runnable_U_LL_func[eRteThreadFlag_U_LL_Count] =\n{\n  Beta_One\n};", text);
             Assert.DoesNotContain("RTE_Runnable_T_HL_func", text);
         }
 
         [Fact]
         public void PortBuffersAreSplitByTrust()
         {
-            string text = RteCfgC.Replace("\r", "");
+            string text = RteCfgC;
             string trusted = Regex.Match(text, @"static struct\n\{\n([^}]*)\}RtePortSR_T;").Groups[1].Value;
             string untrusted = Regex.Match(text, @"static struct\n\{\n([^}]*)\}RtePortSR_U;").Groups[1].Value;
 
@@ -142,7 +142,7 @@ namespace MelteVia.Tests
         {
             Assert.Contains(
                 "  RUNNABLE_TRIGGER_ENTRY\n  Rte_PortSR_Trigger(eRteThread_T_HH, eRteThreadFlag_T_HH_Alpha_Event);\n  Rte_PortSR_Trigger(eRteThread_U_LH, eRteThreadFlag_U_LH_Beta_Event);\n  RUNNABLE_TRIGGER_EXIT",
-                Function("Std_ReturnType Rte_Write_TwoTriggers(").Replace("\r", ""));
+                Function("Std_ReturnType Rte_Write_TwoTriggers("));
 
             string oneTrigger = Function("Std_ReturnType Rte_Write_OneTrigger(");
             Assert.Contains("Rte_PortSR_Trigger(eRteThread_U_LL, eRteThreadFlag_U_LL_Beta_One);", oneTrigger);
@@ -170,7 +170,7 @@ namespace MelteVia.Tests
         [Fact]
         public void ScatterFileListsObjectFilesByTrust()
         {
-            string text = generation.Runner.Read("Rte/Rte_Sct.h").Replace("\r", "");
+            string text = generation.Runner.Read("Rte/Rte_Sct.h");
             Assert.Contains("#ifdef SWC_T\n// Alpha\nAlpha1.o SWC_ATTR\nAlpha2.o SWC_ATTR\n#endif", text);
             Assert.Contains("#ifdef SWC_U\n// Beta\nBeta.o SWC_ATTR\n#endif", text);
         }
@@ -179,13 +179,13 @@ namespace MelteVia.Tests
         public void ComponentSkeletonsHoldTheirRunnables()
         {
             var runner = generation.Runner;
-            Assert.Contains("void Alpha_Init(void);\nvoid Alpha_10ms(void);\nvoid Alpha_Event(void);", runner.Read("Swc/Alpha.h").Replace("\r", ""));
+            Assert.Contains("void Alpha_Init(void);\nvoid Alpha_10ms(void);\nvoid Alpha_Event(void);", runner.Read("Swc/Alpha.h"));
             string alpha = runner.Read("Swc/Alpha.c");
             Assert.Contains("#include \"Alpha.h\"", alpha);
-            Assert.Contains("void Alpha_Init(void)\n{", alpha.Replace("\r", ""));
-            Assert.Contains("void Alpha_Event(void)\n{", alpha.Replace("\r", ""));
-            Assert.Contains("void Beta_20ms(void);\nvoid Beta_Event(void);\nvoid Beta_One(void);", runner.Read("Swc/Beta.h").Replace("\r", ""));
-            Assert.Contains("void Beta_One(void)\n{", runner.Read("Swc/Beta.c").Replace("\r", ""));
+            Assert.Contains("void Alpha_Init(void)\n{", alpha);
+            Assert.Contains("void Alpha_Event(void)\n{", alpha);
+            Assert.Contains("void Beta_20ms(void);\nvoid Beta_Event(void);\nvoid Beta_One(void);", runner.Read("Swc/Beta.h"));
+            Assert.Contains("void Beta_One(void)\n{", runner.Read("Swc/Beta.c"));
         }
     }
 }
