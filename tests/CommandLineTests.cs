@@ -40,6 +40,16 @@ namespace MelteVia.Tests
         }
 
         [Fact]
+        public void DrawingInTheCurrentFolderGoesUpToVisio()
+        {
+            using (var runner = new MelteViaRunner())
+            {
+                runner.Run($"--inputfile={runner.WriteInput(Config)}", "--rtefolder=Rte", "--layeredArchitecture=Arch.vsdx");
+                Assert.Contains($"Error writing {runner.InFolder("Arch.vsdx")}: Operation is not supported on this platform.", runner.Output);
+            }
+        }
+
+        [Fact]
         public void MissingOptionPrintsTheUsage()
         {
             using (var runner = new MelteViaRunner())

@@ -44,6 +44,20 @@ namespace MelteVia.Tests
         }
 
         [Fact]
+        public void PortReadInAnIsrIsReadByAnotherTask()
+        {
+            using (var runner = new MelteViaRunner())
+            {
+                var xml = MelteViaXml.LoadFromFile(runner.WriteInput(@"<MelteViaXml><SoftwareComponents><SoftwareComponent Name=""Alpha"" Trusted=""true"">
+  <CyclicRunnable Name=""Alpha_10ms"" Priority=""HH"" CycleTime=""10""><SenderPort Name=""Level"" Type=""Level_t"" /></CyclicRunnable>
+  <ISRCat2Runnable IrqPriority=""3""><ReceiverPort Name=""Level"" /></ISRCat2Runnable>
+</SoftwareComponent></SoftwareComponents></MelteViaXml>"));
+
+                Assert.True(xml.SenderPorts.Single().IsReadByOtherTask);
+            }
+        }
+
+        [Fact]
         public void ComponentHitTestFindsTheSquareUnderThePoint()
         {
             var component = new SoftwareComponent();

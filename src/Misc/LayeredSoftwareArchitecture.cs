@@ -3,6 +3,7 @@ using MelteVia.Src.Data;
 using MelteVia.Src.Exceptions;
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace MelteVia
@@ -22,7 +23,7 @@ namespace MelteVia
             Application visioApp = null;
             try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                Directory.CreateDirectory(Path.GetDirectoryName(FullFilePath));
                 visioApp = Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00021A20-0000-0000-C000-000000000046"))) as Application;
                 string templateFilePath = string.Format("{0}/LayeredSoftwareArchitectureTemplate.vstx", Directory.GetCurrentDirectory());
                 Document document = null;
@@ -60,7 +61,7 @@ namespace MelteVia
                             }
                         }
                         // Remove old SWCs
-                        foreach (Shape shape in page.Shapes)
+                        foreach (Shape shape in page.Shapes.Cast<Shape>().ToList())
                         {
                             if (shape.Name.IndexOf("Generated_") == 0)
                             {

@@ -23,6 +23,10 @@ namespace MelteVia.Src.Data
                 {
                     return ((EventRunnable)Parent).Priority;
                 }
+                else if (Parent is ISRCat2Runnable)
+                {
+                    return Priority.INT;
+                }
                 throw new NotSupportedException();
             }
         }
