@@ -8,7 +8,7 @@ namespace MelteVia
 {
     public class BuildInformation
     {
-        static string NameVersionDateCopyright;
+        static string NameVersionDate;
 
         public static DateTime GetLinkerTimestampUtc(Assembly assembly)
         {
@@ -33,7 +33,7 @@ namespace MelteVia
 
         public static string GetNameVersionDateOfExe()
         {
-            if (NameVersionDateCopyright == null)
+            if (NameVersionDate == null)
             {
                 var assembly = Assembly.GetExecutingAssembly();
                 var assemblyName = assembly.GetName();
@@ -41,9 +41,9 @@ namespace MelteVia
                 var date = GetLinkerTimestampUtc(assembly);
                 var cultureEnUs = new CultureInfo("en-US");
                 string formattedDate = date.ToString("MMM dd yyyy", cultureEnUs);
-                NameVersionDateCopyright = $"{assemblyName.Name} version {version.Major}.{version.Minor} from {formattedDate}";
+                NameVersionDate = $"{assemblyName.Name} version {version.Major}.{version.Minor} from {formattedDate}";
             }
-            return NameVersionDateCopyright;
+            return NameVersionDate;
         }
 
         public static string GetNameOfExe()

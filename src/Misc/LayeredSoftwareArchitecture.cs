@@ -65,11 +65,11 @@ namespace MelteVia
                         {
                             if (shape.Name.IndexOf("Generated_") == 0)
                             {
-                                string m_shape = shape.Name.Substring("Generated_".Length);
+                                string swcName = shape.Name.Substring("Generated_".Length);
                                 bool exists = false;
                                 foreach (MelteVia.Src.Data.SoftwareComponent swc in xml.SoftwareComponents)
                                 {
-                                    if (swc.Name == m_shape)
+                                    if (swc.Name == swcName)
                                     {
                                         exists = true;
                                         break;

@@ -23,24 +23,24 @@ namespace MelteVia
 
         public static uint CalculateLcm(List<CyclicRunnable> cyclicRunnables)
         {
-            uint rR = 0;
+            uint lcm = 0;
             if (cyclicRunnables.Count < 1)
             {
-                rR = 0;
+                lcm = 0;
             }
             else if (cyclicRunnables.Count < 2)
             {
-                rR = cyclicRunnables[0].CycleTime;
+                lcm = cyclicRunnables[0].CycleTime;
             }
             else
             {
-                rR = cyclicRunnables[0].CycleTime;
+                lcm = cyclicRunnables[0].CycleTime;
                 for (int i = 1; i < cyclicRunnables.Count; ++i)
                 {
-                    rR = (uint)LeastCommonMultiple.Lcm((int)rR, (int)cyclicRunnables[i].CycleTime);
+                    lcm = (uint)LeastCommonMultiple.Lcm((int)lcm, (int)cyclicRunnables[i].CycleTime);
                 }
             }
-            return rR;
+            return lcm;
         }
     }
 }
