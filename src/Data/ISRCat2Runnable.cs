@@ -12,11 +12,6 @@ namespace MelteVia.Src.Data
 
         [XmlAttribute] public uint IrqPriority { get; set; }
 
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
         public override void SetParent(Base parent)
         {
             Parent = parent;

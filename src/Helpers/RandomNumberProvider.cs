@@ -10,8 +10,7 @@ namespace MelteVia.Src.Helpers
 
         private RandomNumberProvider()
         {
-            Random Random = new Random();
-            this.RandomNumber = Random.Next(0, int.MaxValue);
+            this.RandomNumber = new Random().Next(0, int.MaxValue);
         }
 
         public string GetRandomNumber()
